@@ -86,7 +86,14 @@ namespace CCAppFix
             {
                 if (processes[i].ProcessName.Contains("Adobe"))
                 {
-                    processes[i].Kill();
+                    try
+                    {
+                        processes[i].Kill();
+                    }
+                    catch
+                    {
+                        // The process has already exited or may not be closed; go on with the rest.
+                    }
                 }
             }
 
